@@ -4,7 +4,12 @@ namespace AlriRia.Form
 {
     public partial class KRDPage
     {
-        protected override DomainItemPanel CreateDomainItemPanel() => new KRDDomainItemPanel();
+        public KRDPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override DomainItemPanel CreateDomainItemPanel() => new KREDomainItemPanel();
 
         public override void InitView(MainWindow mainWindow)
         {

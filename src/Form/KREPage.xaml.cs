@@ -4,6 +4,11 @@ namespace AlriRia.Form
 {
     public partial class KREPage
     {
+        public KREPage()
+        {
+            InitializeComponent();
+        }
+
         protected override DomainItemPanel CreateDomainItemPanel() => new KREDomainItemPanel();
 
         public override void InitView(MainWindow mainWindow)

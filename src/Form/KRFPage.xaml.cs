@@ -4,6 +4,10 @@ namespace AlriRia.Form
 {
     public partial class KRFPage : KRPage
     {
+        public KRFPage()
+        {
+            InitializeComponent();
+        }
 
         /// <summary>
         /// Factory hook letting the shared page logic build rows in this page's own panel style.

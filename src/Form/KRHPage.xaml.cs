@@ -5,6 +5,11 @@ namespace AlriRia.Form
 {
     public partial class KRHPage : KRPage
     {
+        public KRHPage()
+        {
+            InitializeComponent();
+        }
+
         protected override DomainItemPanel CreateDomainItemPanel()
         {
             return new KRHDomainItemPanel();
@@ -21,6 +26,7 @@ namespace AlriRia.Form
             BaseAntiHijackDomainNameListGrid = DomainItemListPageAntiHijack;
             BaseValidateDomainNameTextBox = tbxValidateDomainName;
             BaseValidateDomainNamePlaceHolderTextBlock = tbxValidateDomainNamePlaceHolder;
+            BaseCheckStateImage = imgCheckState;
 
             BaseMediaLoading = mediaLoading;
             BaseMediaLoading.MediaEnded += MediaLoading_MediaEnded;

@@ -211,15 +211,18 @@ namespace AlriRia.Form
         {
             List<PingResult>? pingResults;
             Grid gridPage;
+            int page;
             if (pingResult.DomainItem!.IsHijack())
             {
                 pingResults = domainHijackPingResults;
                 gridPage = BaseAntiHijackDomainNameListGrid;
+                page = PageOfHijackLine;
             }
             else
             {
                 pingResults = domainPingResults;
                 gridPage = BaseNormalDomainNameListGrid;
+                page = PageOfNormalLine;
             }
             // Matching uses DomainName only, so each list holds at most one entry per name.
             var pingResultOld = pingResults.Find(x => x.DomainName == pingResult.DomainName);
@@ -232,7 +235,7 @@ namespace AlriRia.Form
                 pingResultOld.Update(pingResult);
             }
             pingResults.Sort((a, b) => a.SortValue.CompareTo(b.SortValue));
-            RefreshPage(gridPage, pingResults, PageOfNormalLine);
+            RefreshPage(gridPage, pingResults, page);
         }
 
         protected void ValidateDomainNamePlaceHolderTextBlock_MouseDown(object sender, RoutedEventArgs e)
