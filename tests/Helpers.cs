@@ -39,17 +39,14 @@ public static class TestLog
     {
         for (var i = 0; i < 200; i++)
         {
-            var content = File.Exists(FileName) ? File.ReadAllText(FileName) : string.Empty;
-            if (Occurrences(content, text) >= count) return;
+            if (Occurrences(text) >= count) return;
             await Task.Delay(50);
         }
         Assert.Fail($"the log never held \"{text}\" {count} time(s)");
     }
 
     public static int Occurrences(string text) =>
-        Occurrences(File.Exists(FileName) ? File.ReadAllText(FileName) : string.Empty, text);
-
-    private static int Occurrences(string content, string text) => content.Split(text).Length - 1;
+        (File.Exists(FileName) ? File.ReadAllText(FileName) : string.Empty).Split(text).Length - 1;
 }
 
 /// <summary>
