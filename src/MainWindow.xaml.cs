@@ -47,7 +47,9 @@ namespace AlriRia
                 return;
             }
             Title = AppVars.AppTitle;
-            OSHelper.RefreshHosts(MainLogic.Instance.EntryFile.data.domain_list.ToDictionary(domainItem => domainItem.domain_name));
+            OSHelper.RefreshHosts(MainLogic.Instance.EntryFile.data.domain_list
+                .Where(domainItem => !string.IsNullOrEmpty(domainItem.binding)).DistinctBy(domainItem => domainItem.domain_name)
+                .ToDictionary(domainItem => domainItem.domain_name));
             MainLogic.Instance.StartPing();
         }
     }
