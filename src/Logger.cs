@@ -49,7 +49,8 @@ namespace AlriRia {
         }
 
         /// <summary>
-        /// Only sets the flag; the write loop exits at the end of its current pass.
+        /// Only sets the flag; the write loop exits at the end of the first pass that leaves the
+        /// queue empty.
         /// </summary>
         public static void Stop() {
             if (s_writeThread != null) {
@@ -106,7 +107,8 @@ namespace AlriRia {
         private static void ProcessWrite() {
             do {
                 // Polls every millisecond. The loop body always runs at least once, and the stop
-                // flag is checked only at the end of each pass.
+                // flag is checked only at the end of each pass; after Stop, the loop goes on until
+                // the queue is empty.
                 Thread.Sleep(1);
                 if (s_messages.Count <= 0) continue;
                 List<string> lines_;
@@ -117,8 +119,13 @@ namespace AlriRia {
                     s_messages = new List<string>();
                 }
 
-                File.AppendAllLines(s_logFileName, lines_);
-            } while (!s_stop);
+                try {
+                    File.AppendAllLines(s_logFileName, lines_);
+                }
+                catch (Exception) {
+                    // A log file that cannot be written loses this batch; the writer goes on.
+                }
+            } while (!s_stop || s_messages.Count > 0);
         }
 
         public static void Info(string format, params object[] param) {

@@ -102,7 +102,7 @@ namespace AlriRia {
                 var cmd = "netsh";
                 var arguments = $"interface ipv4 set dns name=\"{interfaceName}\" static {dnsServerIp}";
 
-                var startInfo = new Process();
+                using var startInfo = new Process();
                 startInfo.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 startInfo.StartInfo.FileName = cmd; // call netsh.
                 startInfo.StartInfo.Arguments = arguments; // set our network DNS.

@@ -114,5 +114,14 @@ public class JobTests
         await TestLog.WaitFor($"[{Logger.TAG_NOTICE}]notice {marker}");
         await TestLog.WaitFor($"[{Logger.TAG_WARN}]warn {marker}");
         await TestLog.WaitFor($"[{Logger.TAG_ERROR}]error {marker}");
+
+        // A log file that cannot be written for a while does not stop the writer.
+        using (new FileStream(TestLog.FileName, FileMode.Open, FileAccess.Read, FileShare.None))
+        {
+            Logger.Info("while locked {0}", marker);
+            await Task.Delay(200);
+        }
+        Logger.Info("after the lock {0}", marker);
+        await TestLog.WaitFor($"[{Logger.TAG_INFO}]after the lock {marker}");
     }
 }
