@@ -5,6 +5,12 @@ namespace AlriRia.Form
 {
     public partial class KRGPage : KRPage
     {
+        public KRGPage()
+        {
+            // Loads the KRG layout, which InitView needs before it can read the named elements.
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Each page supplies its own row panel, so the shared list code in the base class builds
         /// KRG-styled rows here.
