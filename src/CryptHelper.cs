@@ -61,8 +61,8 @@ namespace AlriRia {
                 aes.Key = Encoding.UTF8.GetBytes(key);
                 aes.IV = Encoding.UTF8.GetBytes(iv);
                 var transform = aes.CreateDecryptor(aes.Key, aes.IV);
-                using (var input_stream = new MemoryStream(source))
-                using (var stream = new CryptoStream(input_stream, transform, CryptoStreamMode.Read))
+                using (var inputStream = new MemoryStream(source))
+                using (var stream = new CryptoStream(inputStream, transform, CryptoStreamMode.Read))
                 using (var reader = new StreamReader(stream)) {
                     return reader.ReadToEnd();
                 }

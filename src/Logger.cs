@@ -111,16 +111,16 @@ namespace AlriRia {
                 // the queue is empty.
                 Thread.Sleep(1);
                 if (s_messages.Count <= 0) continue;
-                List<string> lines_;
+                List<string> lines;
                 lock (s_writeLock) {
                     // Swapping the list reference under the lock hands the whole batch to the
                     // writer and gives producers a fresh list.
-                    lines_ = s_messages;
+                    lines = s_messages;
                     s_messages = new List<string>();
                 }
 
                 try {
-                    File.AppendAllLines(s_logFileName, lines_);
+                    File.AppendAllLines(s_logFileName, lines);
                 }
                 catch (Exception) {
                     // A log file that cannot be written loses this batch; the writer goes on.

@@ -92,46 +92,46 @@ namespace AlriRia {
         /// inspect output and error.
         /// </summary>
         public static bool SetDNS(string interfaceName, string dnsServerIp, ref string output, ref string error) {
-            var successfu = false;
+            var success = false;
             if (!IPAddress.TryParse(dnsServerIp, out _) || (interfaceName != null && interfaceName.Contains('"'))) {
                 Logger.Error("SetDNS Error:{0}", "invalid argument");
-                return successfu;
+                return success;
             }
 
             try {
                 var cmd = "netsh";
                 var arguments = $"interface ipv4 set dns name=\"{interfaceName}\" static {dnsServerIp}";
 
-                using var startInfo = new Process();
-                startInfo.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                startInfo.StartInfo.FileName = cmd; // call netsh.
-                startInfo.StartInfo.Arguments = arguments; // set our network DNS.
-                startInfo.StartInfo.UseShellExecute = false;
-                startInfo.StartInfo.RedirectStandardOutput = true;
-                startInfo.StartInfo.RedirectStandardError = true;
-                startInfo.StartInfo.CreateNoWindow = false;
+                using var process = new Process();
+                process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                process.StartInfo.FileName = cmd; // call netsh.
+                process.StartInfo.Arguments = arguments; // set our network DNS.
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.StartInfo.CreateNoWindow = false;
                 if (Environment.OSVersion.Version.Major >= 6) {
-                    startInfo.StartInfo.Verb = "runas";
+                    process.StartInfo.Verb = "runas";
                 }
 
-                startInfo.Start();
+                process.Start();
                 // ReadToEnd waits until netsh closes the stream, so these reads also wait for it
                 // to finish; standard output is read completely before standard error.
-                if (!startInfo.StandardOutput.EndOfStream) {
-                    output = startInfo.StandardOutput.ReadToEnd().Trim();
+                if (!process.StandardOutput.EndOfStream) {
+                    output = process.StandardOutput.ReadToEnd().Trim();
                 }
 
-                if (!startInfo.StandardError.EndOfStream) {
-                    error = startInfo.StandardError.ReadToEnd().Trim();
+                if (!process.StandardError.EndOfStream) {
+                    error = process.StandardError.ReadToEnd().Trim();
                 }
 
-                successfu = true;
+                success = true;
             }
             catch (Exception e) {
                 Logger.Error("SetDNS Error:{0}", e.Message);
             }
 
-            return successfu;
+            return success;
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace AlriRia {
         /// dropped. Configured domains with no marked line are appended at the end. All other lines
         /// pass through unchanged, and with a null dictionary every marked line is removed.
         /// </summary>
-        public static void RefreshHosts(Dictionary<string, EntryFile.DataConfig.DomainNameConfig> domanNameConfigs =
+        public static void RefreshHosts(Dictionary<string, EntryFile.DataConfig.DomainNameConfig> domainNameConfigs =
             null) {
             var os = System.Environment.OSVersion;
 
@@ -165,8 +165,8 @@ namespace AlriRia {
             // Domains to append at the end; a domain is removed from this list when a marked line
             // for it is found, so it is not appended again.
             var pendingMainDomainNames = new List<string>();
-            if (domanNameConfigs != null) {
-                foreach (var kvItem in domanNameConfigs) {
+            if (domainNameConfigs != null) {
+                foreach (var kvItem in domainNameConfigs) {
                     if (IsValidHostsMapping(kvItem.Value.binding, kvItem.Key)) {
                         pendingMainDomainNames.Add(kvItem.Key);
                     }
@@ -211,8 +211,8 @@ namespace AlriRia {
                         continue;
                     }
 
-                    if (domanNameConfigs != null &&
-                        domanNameConfigs.TryGetValue(domainName, out var domainConfig)) {
+                    if (domainNameConfigs != null &&
+                        domainNameConfigs.TryGetValue(domainName, out var domainConfig)) {
                         if (IsValidHostsMapping(domainConfig.binding, domainName)) {
                             if (pendingMainDomainNames.Contains(domainName)) {
                                 pendingMainDomainNames.Remove(domainName);
@@ -231,7 +231,7 @@ namespace AlriRia {
                 }
 
                 foreach (var domainName in pendingMainDomainNames) {
-                    EntryFile.DataConfig.DomainNameConfig domainConfig = domanNameConfigs[domainName];
+                    EntryFile.DataConfig.DomainNameConfig domainConfig = domainNameConfigs[domainName];
                     if (IsValidHostsMapping(domainConfig.binding, domainName)) {
                         outputs.Add($"{domainConfig.binding} {domainName} {AutoGeneratedMarkedString}");
                     }

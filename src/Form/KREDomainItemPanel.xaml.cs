@@ -27,8 +27,8 @@ namespace AlriRia.Form
         private const string statusNormalColorCode = "#FFFF9D01";
         private const string statusSlowColorCode = "#FFFF6B51";
 
-        private const string panelMouserEnterColorCode = "Gray";
-        private const string panelMouserLeaveColorCode = "Transparent";
+        private const string panelMouseEnterColorCode = "Gray";
+        private const string panelMouseLeaveColorCode = "Transparent";
 
         private readonly SolidColorBrush statusFastSpeedTextColorBrush;
         private readonly SolidColorBrush statusNormalSpeedTextColorBrush;
@@ -50,8 +50,8 @@ namespace AlriRia.Form
             statusNormalSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusNormalColorCode));
             statusSlowSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusSlowColorCode));
 
-            mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserEnterColorCode));
-            mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserLeaveColorCode));
+            mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseEnterColorCode));
+            mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseLeaveColorCode));
 
             MouseEnter += OnMouseEnter;
             MouseLeave += OnMouseLeave;

@@ -24,8 +24,8 @@ namespace AlriRia.Form
         /// <summary>
         /// Named WPF colours are also accepted by ColorConverter, so these two need no hex form.
         /// </summary>
-        private const string panelMouserEnterColorCode = "Gray";
-        private const string panelMouserLeaveColorCode = "Transparent";
+        private const string panelMouseEnterColorCode = "Gray";
+        private const string panelMouseLeaveColorCode = "Transparent";
         private readonly SolidColorBrush statusFastSpeedTextColorBrush;
         private readonly SolidColorBrush statusNormalSpeedTextColorBrush;
         private readonly SolidColorBrush statusSlowSpeedTextColorBrush;
@@ -41,8 +41,8 @@ namespace AlriRia.Form
             this.statusFastSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusFastColorCode));
             this.statusNormalSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusNormalColorCode));
             this.statusSlowSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusSlowColorCode));
-            this.mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserEnterColorCode));
-            this.mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserLeaveColorCode));
+            this.mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseEnterColorCode));
+            this.mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseLeaveColorCode));
             // Hover highlighting is wired in code and paints the inner border, leaving the panel's
             // own background untouched.
             this.MouseEnter += OnMouseEnter;

@@ -21,8 +21,8 @@ namespace AlriRia.Form
         /// <summary>
         /// Named colours are parsed by the same converter as the hex codes.
         /// </summary>
-        private const string panelMouserEnterColorCode = "Gainsboro";
-        private const string panelMouserLeaveColorCode = "Transparent";
+        private const string panelMouseEnterColorCode = "Gainsboro";
+        private const string panelMouseLeaveColorCode = "Transparent";
         private readonly SolidColorBrush statusFastSpeedTextColorBrush;
         private readonly SolidColorBrush statusNormalSpeedTextColorBrush;
         private readonly SolidColorBrush statusSlowSpeedTextColorBrush;
@@ -38,8 +38,8 @@ namespace AlriRia.Form
             this.statusFastSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusFastColorCode));
             this.statusNormalSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusNormalColorCode));
             this.statusSlowSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusSlowColorCode));
-            this.mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserEnterColorCode));
-            this.mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserLeaveColorCode));
+            this.mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseEnterColorCode));
+            this.mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseLeaveColorCode));
             // Hover only repaints the outer border, so the speed badge colour set in Refresh stays
             // visible.
             this.MouseEnter += OnMouseEnter;

@@ -22,8 +22,8 @@ namespace AlriRia.Form
         private const string statusNormalColorCode = "#364156";
         private const string statusSlowColorCode = "#364156";
 
-        private const string panelMouserEnterColorCode = "#D0DAE6";
-        private const string panelMouserLeaveColorCode = "#D4DEEA";
+        private const string panelMouseEnterColorCode = "#D0DAE6";
+        private const string panelMouseLeaveColorCode = "#D4DEEA";
 
         private readonly SolidColorBrush statusFastSpeedTextColorBrush;
         private readonly SolidColorBrush statusNormalSpeedTextColorBrush;
@@ -49,8 +49,8 @@ namespace AlriRia.Form
             statusNormalSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusNormalColorCode));
             statusSlowSpeedTextColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(statusSlowColorCode));
 
-            mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserEnterColorCode));
-            mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouserLeaveColorCode));
+            mouseEnterColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseEnterColorCode));
+            mouseLeaveColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(panelMouseLeaveColorCode));
 
             this.MouseEnter += OnMouseEnter;
             this.MouseLeave += OnMouseLeave;

@@ -398,10 +398,10 @@ namespace AlriRia.Form
         /// hide this newer message. A displayMs of zero or less keeps the message until another
         /// call hides it.
         /// </summary>
-        public void ShowMessageBox(bool oKOrFailed, string message, int displayMs = 3000)
+        public void ShowMessageBox(bool okOrFailed, string message, int displayMs = 3000)
         {
             CancelMessageBox();
-            BaseInnerMessageBoxIcon.Source = new BitmapImage(Utility.ResourceLink(oKOrFailed ? "Asset/Image/check-valid.png" : "Asset/Image/check-invalid.png"));
+            BaseInnerMessageBoxIcon.Source = new BitmapImage(Utility.ResourceLink(okOrFailed ? "Asset/Image/check-valid.png" : "Asset/Image/check-invalid.png"));
             BaseInnerMessageBoxMessage.Text = message;
             BaseInnerMessageBox.Visibility = Visibility.Visible;
             try
