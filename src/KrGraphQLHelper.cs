@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace AlriRia {
     public static class KrGraphQLHelper {
         public static string DomainNameToEndPoint(string domainName) {
-            return $"https://{domainName}/{"APIV2/GraphQL"}";
+            return $"https://{domainName}/APIV2/GraphQL";
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace AlriRia {
         public static async Task<PingResult> Ping(string name, string domainName) {
             var endPoint = DomainNameToEndPoint(domainName);
             // 发送Http请求
-            dynamic request = new { operationName = (string)null, query = "{ Ping }", variables = new { } };
+            var request = new { operationName = (string)null, query = "{ Ping }", variables = new { } };
             // The anonymous object serializes to {"operationName":null,"query":"{ Ping
             // }","variables":{}}.
             string requestJson = JsonSerializer.Serialize(request);

@@ -12,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 
@@ -142,7 +141,7 @@ namespace AlriRia {
         /// </summary>
         public static void RefreshHosts(Dictionary<string, EntryFile.DataConfig.DomainNameConfig> domainNameConfigs =
             null) {
-            var os = System.Environment.OSVersion;
+            var os = Environment.OSVersion;
 
             var relativePath = "hosts";
 

@@ -37,7 +37,7 @@ namespace AlriRia.Form
             CreateConnectionList(DomainItemListPageNormal);
             CreateConnectionList(DomainItemListPageAntiHijack);
 
-            MainLogic.Instance.OnPingDomainFinishEventHandler += (pingResult) => MainLogic_OnPingDomainFinishEventHandler(pingResult);
+            MainLogic.Instance.OnPingDomainFinishEventHandler += MainLogic_OnPingDomainFinishEventHandler;
         }
     }
 }

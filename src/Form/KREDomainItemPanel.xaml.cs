@@ -70,7 +70,7 @@ namespace AlriRia.Form
         private void RefreshProgressBar(float progress, EStatusSpeed colorMode)
         {
             var itemCount = StatusBarItemList.Children.Count;
-            var progressCount = (int)((float)itemCount * progress / 100);
+            var progressCount = (int)(itemCount * progress / 100);
 
             for (var i = 0; i < itemCount; ++i)
             {

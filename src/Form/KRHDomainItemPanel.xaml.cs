@@ -32,7 +32,7 @@ namespace AlriRia.Form
         private readonly SolidColorBrush mouseEnterColorBrush;
         private readonly SolidColorBrush mouseLeaveColorBrush;
 
-        public KRHDomainItemPanel() : base()
+        public KRHDomainItemPanel()
         {
             InitializeComponent();
 

@@ -19,8 +19,8 @@ namespace AlriRia.Form
 		protected TextBox BaseValidateDomainNameTextBox;
         protected TextBlock BaseValidateDomainNamePlaceHolderTextBlock;
         protected Image BaseCheckStateImage;
-        protected System.Windows.Controls.MediaElement BaseMediaLoading;
-        protected System.Windows.Controls.Border BaseInnerMessageBox;
+        protected MediaElement BaseMediaLoading;
+        protected Border BaseInnerMessageBox;
         protected Image BaseInnerMessageBoxIcon;
         protected TextBlock BaseInnerMessageBoxMessage;
         protected Button BaseInnerMessageBoxCloseButton;
@@ -101,16 +101,15 @@ namespace AlriRia.Form
             {
                 page = 1;
             }
-            int cellCount = PageRows * PageCols;
             var children = gridPage.Children;
             for (int r = 0; r < PageRows; r++)
             {
                 for (int c = 0; c < PageCols; c++)
                 {
                     int index = r * PageCols + c;
-                    // The first cell of page p maps to result (p - 1) * cellCount. For example,
+                    // The first cell of page p maps to result (p - 1) * PageSize. For example,
                     // with 5 cells on page 3, cells 0..4 show results 10..14.
-                    var indexOfDomain = (page - 1) * cellCount + index;
+                    var indexOfDomain = (page - 1) * PageSize + index;
                     // Child index matches r * PageCols + c only because CreateConnectionList added
                     // the panels in that same row-major order. Any other child added to the grid
                     // first would shift this mapping.
@@ -256,7 +255,7 @@ namespace AlriRia.Form
                 : Visibility.Hidden;
         }
 
-        protected void ValidateDomainNameTextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        protected void ValidateDomainNameTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             // The state icon is hidden for empty text, and no validation is done then.
             if (BaseCheckStateImage != null)
@@ -290,13 +289,13 @@ namespace AlriRia.Form
             }
             if (BaseCheckStateImage != null)
             {
-                BaseCheckStateImage!.Source = new BitmapImage(Utility.ResourceLink(MainLogic.Instance.IsDomainNameValid(host)
+                BaseCheckStateImage.Source = new BitmapImage(Utility.ResourceLink(MainLogic.Instance.IsDomainNameValid(host)
                     ? "Asset/Image/check-valid.png"
                     : "Asset/Image/check-invalid.png"));
             }
         }
 
-        protected void ValidateDomainName_KeyPress(object sender, System.Windows.Input.KeyEventArgs e)
+        protected void ValidateDomainName_KeyPress(object sender, KeyEventArgs e)
         {
             // Only Enter triggers a check, and blank or whitespace-only input is ignored.
             if (e.Key == Key.Enter)

@@ -27,7 +27,7 @@ namespace AlriRia.UI
             // Fits the first bar alone, then one more bar for each full BarWidth + BarGap after
             // it. For example, Width 100 gives floor(93 / 10) + 1 = 10. When Width is NaN (not
             // set), the cast to int gives an unspecified value.
-            int intBarCount = (int)Math.Floor((Width - BarWidth) / ((double)(BarWidth + BarGap))) + 1; //当前应有的数量
+            int intBarCount = (int)Math.Floor((Width - BarWidth) / (BarWidth + BarGap)) + 1; //当前应有的数量
             int intCurrentBarCount = StatusBarItemList.Children.Count; //已有数量
 
             //恢复显示
